@@ -43,7 +43,6 @@ namespace System.Configuration.Install
             foreach (Installer installer in Installers)
             {
                 installer.Context = Context;
-                installer.Parent = this;
                 installer.Uninstall(savedState);
             }
         }
