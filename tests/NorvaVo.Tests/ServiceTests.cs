@@ -29,10 +29,11 @@ public class ServiceTests
     {
         using (new StandInWindows(1))
         {
+            // The constructor writes first, so the event log exists for the counts below.
+            Service1 service = new Service1();
             int started = StandInWindows.EventCount("Service Start!");
             int stopped = StandInWindows.EventCount("Service Stop!");
             int checkedDevices = StandInWindows.EventCount("ret: 0");
-            Service1 service = new Service1();
 
             service.Start(null);
             Assert.Equal(started + 1, StandInWindows.EventCount("Service Start!"));
