@@ -49,6 +49,7 @@ public class BrivelorEventWrite
         EventLog ELog = new EventLog(cLog);
         ELog.Source = cSource;
         ELog.WriteEntry(aMessage, EventType);
+        ELog.Close();
         Console.WriteLine("EventLogEntryType {0} ...", EventType);
     }
     /// <summary>
@@ -162,7 +163,10 @@ public class BrivelorEventWrite
                 }
             }
             else
+            {
+                CloseServiceHandle(sc_handle);
                 return false;
+            }
         }
         else
             return false;

@@ -29,15 +29,23 @@ public class ThreadWork
         Console.WriteLine("ExeDirectory : {0}", ExeDirectory);
         DirectoryInfo WorkFolder = new DirectoryInfo(ExeDirectory);
         // Each matching file overwrites the fields, so with several .s2f files the last one
-        // enumerated wins; with none they keep their prior values, 0 on a first run.
+        // enumerated wins; with none, or no folder, they keep their prior values, 0 on a first run.
+        if (!WorkFolder.Exists) return;
         foreach (var file in WorkFolder.GetFiles("*.s2f"))
         {
             // Fixed offsets into the name shown above: 5..8 "243C" goes to rPID, 10..13 "4656" to
-            // rVID, 24..27 "0001" to rFWRev. A shorter name throws ArgumentOutOfRangeException;
-            // non-hex characters throw FormatException.
-            rPID = UInt16.Parse(file.Name.Substring(5, 4), System.Globalization.NumberStyles.HexNumber);
-            rVID = UInt16.Parse(file.Name.Substring(10, 4), System.Globalization.NumberStyles.HexNumber);
-            rFWRev = UInt16.Parse(file.Name.Substring(24, 4), System.Globalization.NumberStyles.HexNumber);
+            // rVID, 24..27 "0001" to rFWRev. A shorter name, or non-hex characters there, skip the file.
+            UInt16 PID, VID, FWRev;
+            if ((file.Name.Length < 28) ||
+                !UInt16.TryParse(file.Name.Substring(5, 4), System.Globalization.NumberStyles.HexNumber, null, out PID) ||
+                !UInt16.TryParse(file.Name.Substring(10, 4), System.Globalization.NumberStyles.HexNumber, null, out VID) ||
+                !UInt16.TryParse(file.Name.Substring(24, 4), System.Globalization.NumberStyles.HexNumber, null, out FWRev))
+            {
+                continue;
+            }
+            rPID = PID;
+            rVID = VID;
+            rFWRev = FWRev;
             Console.WriteLine("=========start======");
             Console.WriteLine("rVID  : {0:X}", rVID);
             Console.WriteLine("rPID  : {0:X}", rPID);
@@ -70,6 +78,7 @@ public class ThreadWork
                 rVID = UInt16.Parse(s.Substring(i, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
             }
         }
+        sr.Close();
         i = 0;
         // A second pass from the top of the file for the PID key.
         sr = File.OpenText(@ExeDirectory);
@@ -88,8 +97,8 @@ public class ThreadWork
 
     /// <summary>
     /// Returns 0 if nothing matches, 1 for a USB device with the package VID/PID and an older REV,
-    /// and 2 for a HID device with rVID and PID 0x0910. The registry value must exist and be a
-    /// DWORD, or the cast below throws.
+    /// and 2 for a HID device with rVID and PID 0x0910. Without the registry value as a DWORD no
+    /// bus is selected, and 0 is returned.
     /// </summary>
     public static int IsBrivelorFPExist()
     {
@@ -101,9 +110,11 @@ public class ThreadWork
 
         string key2 = @"System\CurrentControlSet\Control\BrivelorFP\FwIapSelection";
         RegistryKey rk = Registry.LocalMachine.OpenSubKey(key2);
+        object selection = (rk == null) ? null : rk.GetValue("FWIAPSelection");
+        if (rk != null) rk.Close();
 
         int key = 0;
-        key = (int)rk.GetValue("FWIAPSelection");   //1 is USB, 0 is HID , 2 is USB&HID
+        key = (selection is int) ? (int)selection : -1;   //1 is USB, 0 is HID , 2 is USB&HID, -1 none
         Console.WriteLine("FwIapSelection : {0:X}", key);
 
         ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * From Win32_PnPEntity");

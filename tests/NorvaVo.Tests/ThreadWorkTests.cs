@@ -1,5 +1,6 @@
 using System.IO;
 using System.Threading;
+using Microsoft.Win32;
 using Xunit;
 
 public class ThreadWorkTests
@@ -35,6 +36,27 @@ public class ThreadWorkTests
         {
             ThreadWork.Get_s2f_Info();
             Assert.Equal(expected, ThreadWork.IsBrivelorFPExist());
+        }
+    }
+
+    [Fact]
+    public void BadPackageNamesAndAMissingSelectionFindNothingWithoutThrowing()
+    {
+        using (StandInWindows windows = new StandInWindows(1, OlderUsb))
+        {
+            File.WriteAllText(Path.Combine(windows.IapToolFolder, "IapTool.s2f"), "");
+            File.WriteAllText(Path.Combine(windows.IapToolFolder, "Package_for_the_sensor_X.s2f"), "");
+            ThreadWork.Get_s2f_Info();
+            Assert.Equal(new ushort[] { 0x243C, 0x4656, 0x0001 }, new[] { ThreadWork.rPID, ThreadWork.rVID, ThreadWork.rFWRev });
+
+            string selection = @"System\CurrentControlSet\Control\BrivelorFP\FwIapSelection";
+            Registry.LocalMachine.CreateSubKey(selection).SetValue("FWIAPSelection", "1");
+            Assert.Equal(0, ThreadWork.IsBrivelorFPExist());
+            Registry.LocalMachine.DeleteSubKey(selection);
+            Assert.Equal(0, ThreadWork.IsBrivelorFPExist());
+
+            Directory.Delete(windows.IapToolFolder, true);
+            ThreadWork.Get_s2f_Info();
         }
     }
 
