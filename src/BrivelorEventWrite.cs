@@ -36,18 +36,17 @@ public class BrivelorEventWrite
     public static extern int GetLastError();
     static public void WriteToWindowsEvent(string aSource, string aMessage, EventLogEntryType EventType)
     {
-        string cSource = aSource;
         String cLog = "Application";
 
         // Registering a new source needs rights to write the event log registry, which the service
         // has as LocalSystem; an interactive run without elevation can throw here.
-        if (!EventLog.SourceExists(cSource))
+        if (!EventLog.SourceExists(aSource))
         {
-            EventLog.CreateEventSource(cSource, cLog);
+            EventLog.CreateEventSource(aSource, cLog);
         }
 
         EventLog ELog = new EventLog(cLog);
-        ELog.Source = cSource;
+        ELog.Source = aSource;
         ELog.WriteEntry(aMessage, EventType);
         ELog.Close();
         Console.WriteLine("EventLogEntryType {0} ...", EventType);
@@ -144,11 +143,10 @@ public class BrivelorEventWrite
             {
                 // DeleteService only marks the service for deletion; the service manager removes
                 // it once it has stopped and all its handles are closed.
-                int del_handle = DeleteService(svc_handle);
-                if (del_handle != 0)
+                int deleted = DeleteService(svc_handle);
+                if (deleted != 0)
                 {
-                    // del_handle is DeleteService's nonzero success value, not a handle.
-                    WriteToWindowsEvent("NorvaVo", String.Format("i  : {0:X} -> (succeed)", del_handle), EventLogEntryType.Warning);
+                    WriteToWindowsEvent("NorvaVo", String.Format("i  : {0:X} -> (succeed)", deleted), EventLogEntryType.Warning);
 
                     CloseServiceHandle(sc_handle);
                     CloseServiceHandle(svc_handle);
