@@ -106,25 +106,25 @@ public class ThreadWork
         UInt16 Hardware_VID = 0;
         UInt16 Hardware_PID = 0;
         UInt16 Hardware_REV = 0;
-        int i = 0;
+        int ret = 0;
 
-        string key2 = @"System\CurrentControlSet\Control\BrivelorFP\FwIapSelection";
-        RegistryKey rk = Registry.LocalMachine.OpenSubKey(key2);
-        object selection = (rk == null) ? null : rk.GetValue("FWIAPSelection");
+        string keyName = @"System\CurrentControlSet\Control\BrivelorFP\FwIapSelection";
+        RegistryKey rk = Registry.LocalMachine.OpenSubKey(keyName);
+        object value = (rk == null) ? null : rk.GetValue("FWIAPSelection");
         if (rk != null) rk.Close();
 
-        int key = 0;
-        key = (selection is int) ? (int)selection : -1;   //1 is USB, 0 is HID , 2 is USB&HID, -1 none
-        Console.WriteLine("FwIapSelection : {0:X}", key);
+        int selection = 0;
+        selection = (value is int) ? (int)value : -1;   //1 is USB, 0 is HID , 2 is USB&HID, -1 none
+        Console.WriteLine("FwIapSelection : {0:X}", selection);
 
         ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * From Win32_PnPEntity");
         ManagementObjectCollection devices = searcher.Get();
 
-        i = 0;
+        ret = 0;
         foreach (ManagementObject device in devices)
         {
             // A match ends the device scan here; the breaks below leave only the hardware-ID loop.
-            if (i > 0)
+            if (ret > 0)
             {
                 break;
             }
@@ -133,7 +133,7 @@ public class ThreadWork
             {
                 foreach (string s in hardwareIds)
                 {
-                    if ((key == 1) || (key == 2))
+                    if ((selection == 1) || (selection == 2))
                     {
                         if (s.StartsWith("USB"))
                         {
@@ -159,7 +159,7 @@ public class ThreadWork
                                 // gives 1; an equal or newer device revision gives no update.
                                 if (rFWRev > Hardware_REV)
                                 {
-                                    i = 1;
+                                    ret = 1;
                                     break;
                                 }
                                 else
@@ -170,11 +170,11 @@ public class ThreadWork
                         }
                     }
 
-                    if ((key == 0) || (key == 2))
+                    if ((selection == 0) || (selection == 2))
                     {
                         // With selection 2, a USB match takes precedence and HID is checked only
                         // while nothing has matched.
-                        if (i == 0)
+                        if (ret == 0)
                         {
                             if (s.StartsWith("HID"))
                             {
@@ -193,7 +193,7 @@ public class ThreadWork
                                         // checks no revision.
                                         if ((Hardware_VID == rVID) && (Hardware_PID == HID_PID))
                                         {
-                                            i = 2;
+                                            ret = 2;
                                             break;
                                         }
                                     }
@@ -204,9 +204,9 @@ public class ThreadWork
                 }
             }
         }
-        Console.WriteLine("ret: {0:X}", i);
-        BrivelorEventWrite.WriteToWindowsEvent("NorvaVo", String.Format("ret: {0:X}", i), EventLogEntryType.Information);
-        return i;
+        Console.WriteLine("ret: {0:X}", ret);
+        BrivelorEventWrite.WriteToWindowsEvent("NorvaVo", String.Format("ret: {0:X}", ret), EventLogEntryType.Information);
+        return ret;
 
     }
 
