@@ -64,9 +64,9 @@ public class ThreadWork
         StringBuilder iWinDir = new StringBuilder(128);
         GetWindowsDirectory(iWinDir, 128);
 
-        string ExeDirectory = "";
-        ExeDirectory = iWinDir + "\\Firmware\\Brirarel\\Iap\\BrivelorIapService.ini";
-        StreamReader sr = File.OpenText(@ExeDirectory);
+        string IniPath = "";
+        IniPath = iWinDir + "\\Firmware\\Brirarel\\Iap\\BrivelorIapService.ini";
+        StreamReader sr = File.OpenText(IniPath);
         string s;
         int i = 0;
         while ((s = sr.ReadLine()) != null)
@@ -81,7 +81,7 @@ public class ThreadWork
         sr.Close();
         i = 0;
         // A second pass from the top of the file for the PID key.
-        sr = File.OpenText(@ExeDirectory);
+        sr = File.OpenText(IniPath);
         while ((s = sr.ReadLine()) != null)
         {
             i = s.IndexOf("PID=0x");
