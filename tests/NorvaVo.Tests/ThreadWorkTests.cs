@@ -49,10 +49,10 @@ public class ThreadWorkTests
             ThreadWork.Get_s2f_Info();
             Assert.Equal(new ushort[] { 0x243C, 0x4656, 0x0001 }, new[] { ThreadWork.rPID, ThreadWork.rVID, ThreadWork.rFWRev });
 
-            string selection = @"System\CurrentControlSet\Control\BrivelorFP\FwIapSelection";
-            Registry.LocalMachine.CreateSubKey(selection).SetValue("FWIAPSelection", "1");
+            string keyName = @"System\CurrentControlSet\Control\BrivelorFP\FwIapSelection";
+            Registry.LocalMachine.CreateSubKey(keyName).SetValue("FWIAPSelection", "1");
             Assert.Equal(0, ThreadWork.IsBrivelorFPExist());
-            Registry.LocalMachine.DeleteSubKey(selection);
+            Registry.LocalMachine.DeleteSubKey(keyName);
             Assert.Equal(0, ThreadWork.IsBrivelorFPExist());
 
             Directory.Delete(windows.IapToolFolder, true);
